@@ -84,15 +84,15 @@ namespace flickrLightning.Tools
                 };
 
                 // SHFileOperation reports failure through its return value, not exceptions, so the
-                // catch below only sees marshalling errors and true comes back even when nothing
-                // was deleted.
+                // catch below only sees marshalling errors and the return value tells whether the
+                // shell did the work.
                 int retCode = SHFileOperation(ref sf);
                 int lastErrorCode = Marshal.GetLastWin32Error();
                 string errorMessage = new Win32Exception(Marshal.GetLastWin32Error()).Message;
 
                 Trace.WriteLine("SHFileOperation retcode=" + lastErrorCode + " error message=" + errorMessage);
 
-                return true;
+                return retCode == 0;
             }
             catch (Exception)
             {
@@ -123,7 +123,7 @@ namespace flickrLightning.Tools
        
                 int retCode = SHFileOperation(ref sf);
 
-                return true;
+                return retCode == 0;
             }
             catch (Exception)
             {
@@ -164,8 +164,7 @@ namespace flickrLightning.Tools
                     fFlags = flags
                 };
 
-                SHFileOperation(ref sf);
-                return true;
+                return SHFileOperation(ref sf) == 0;
             }
             catch (Exception)
             {
