@@ -64,15 +64,7 @@ int SHFileOperationW(SHFILEOPSTRUCTW *op)
     while (op->pFrom[count] || op->pFrom[count + 1])
         count++;
     char *from = utf8(op->pFrom, count + 1);
-    size_t paths = 0;
-    for (char *p = from; *p; p += strlen(p) + 1)
-        paths++;
-    if (paths == 0) {
-        free(from);
-        return 1;
-    }
-
-    char **argv = calloc(argc + paths + 2, sizeof(char *));
+    char **argv = calloc(argc + count + 2, sizeof(char *));
     memcpy(argv, command, argc * sizeof(char *));
     for (char *p = from; *p; p += strlen(p) + 1)
         argv[argc++] = p;
