@@ -65,13 +65,17 @@ namespace flickrParserInstall.Tests
         [InlineData(true)]
         public void CopyCopiesOrMovesTheFile(bool deleteSourceFile)
         {
-            string source = MakeFile("a.txt");
-            string target = Path.Combine(root, "b.txt");
+            // Plain paths of several lengths: without the list's second null, the shell reads on
+            // past the path into whatever follows it in memory, which breaks some lengths.
+            foreach (string name in new[] { "a", "ab", "abc", "abcd" })
+            {
+                string source = MakeFile(name);
+                string target = Path.Combine(root, name + ".copy");
 
-            // sourceFiles is a list: each path ends with '\0'.
-            Assert.Equal(0, FileOperationAPIWrapper.Copy(source + "\0", target, deleteSourceFile));
-            Assert.Equal("a.txt", File.ReadAllText(target));
-            Assert.Equal(!deleteSourceFile, File.Exists(source));
+                Assert.Equal(0, FileOperationAPIWrapper.Copy(source, target, deleteSourceFile));
+                Assert.Equal(name, File.ReadAllText(target));
+                Assert.Equal(!deleteSourceFile, File.Exists(source));
+            }
         }
 
         [Fact]
@@ -80,7 +84,7 @@ namespace flickrParserInstall.Tests
             string missing = Path.Combine(root, "missing.txt");
 
             Assert.False(FileOperationAPIWrapper.MoveToRecycleBin(missing));
-            Assert.NotEqual(0, FileOperationAPIWrapper.Copy(missing + "\0", Path.Combine(root, "b.txt"), false));
+            Assert.NotEqual(0, FileOperationAPIWrapper.Copy(missing, Path.Combine(root, "b.txt"), false));
         }
     }
 }

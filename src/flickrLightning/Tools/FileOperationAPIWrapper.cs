@@ -192,8 +192,8 @@ namespace flickrLightning.Tools
                 fileop.wFunc = FileFuncFlags.FO_COPY;
                 fileop.lpszProgressTitle = "复制文件";
             }
-            fileop.pFrom = sourceFiles;
-            fileop.pTo = targetFiles;
+            fileop.pFrom = sourceFiles + FILE_SPLITER + FILE_SPLITER;
+            fileop.pTo = targetFiles + FILE_SPLITER + FILE_SPLITER;
             fileop.fFlags = FileOperationAPIWrapper.FILEOP_FLAGS.FOF_NOCONFIRMATION | FileOperationAPIWrapper.FILEOP_FLAGS.FOF_ALLOWUNDO | FILEOP_FLAGS.FOF_SIMPLEPROGRESS;
 
             // Returns the raw shell result; 0 means success, any other value is an error code from
