@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using flickrParserInstall;
 using System.Diagnostics;
 
 namespace flickrLightning.Tools
@@ -194,7 +193,7 @@ namespace flickrLightning.Tools
             }
             fileop.pFrom = sourceFiles + FILE_SPLITER + FILE_SPLITER;
             fileop.pTo = targetFiles + FILE_SPLITER + FILE_SPLITER;
-            fileop.fFlags = FileOperationAPIWrapper.FILEOP_FLAGS.FOF_NOCONFIRMATION | FileOperationAPIWrapper.FILEOP_FLAGS.FOF_ALLOWUNDO | FILEOP_FLAGS.FOF_SIMPLEPROGRESS;
+            fileop.fFlags = FILEOP_FLAGS.FOF_NOCONFIRMATION | FILEOP_FLAGS.FOF_ALLOWUNDO | FILEOP_FLAGS.FOF_SIMPLEPROGRESS;
 
             // Returns the raw shell result; 0 means success, any other value is an error code from
             // the shell.
